@@ -1,0 +1,16 @@
+using System;
+
+[Serializable]
+public struct LocalizedMessage
+{
+    public LocalizedTranslation[] translations;
+
+    public string GetText(SupportedLanguage lang)
+    {
+        foreach (var t in translations)
+            if (t.language == lang) return t.text;
+
+        // With no match, the first translation is used; with an empty array, "..." is returned.
+        return translations.Length > 0 ? translations[0].text : "...";
+    }
+}
