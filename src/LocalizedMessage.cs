@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 [Serializable]
 public struct LocalizedMessage
@@ -13,4 +14,11 @@ public struct LocalizedMessage
         // With no match, the first translation is used; with an empty array, "..." is returned.
         return translations.Length > 0 ? translations[0].text : "...";
     }
+}
+
+[Serializable]
+public struct LocalizedTranslation
+{
+    public SupportedLanguage language;
+    [TextArea] public string text;
 }

@@ -208,7 +208,7 @@ public class LockpickMinigame : MonoBehaviour
         if (indicatorLine == null) return;
 
         // Берем текущий угол отмычки
-        float diff = Mathf.Abs(Mathf.DeltaAngle(indicatorLine.localEulerAngles.z, currentTargetAngle));
+        float diff = Mathf.Abs(Mathf.DeltaAngle(currentIndicatorAngle, currentTargetAngle));
         
         Debug.Log($"<color=white>[ВЗЛОМ] Клик! Угол отмычки: {currentIndicatorAngle:F1}°, Угол цели: {currentTargetAngle:F1}°, Разница: {diff:F1}° (Допуск: {hitTolerance / 2f}°)</color>");
 

@@ -1,6 +1,13 @@
 using UnityEngine;
 
 [System.Serializable]
+public struct ThoughtTranslation
+{
+    public SupportedLanguage language;
+    [TextArea] public string text;
+}
+
+[System.Serializable]
 public struct LocalizedThought
 {
     public ThoughtTranslation[] translations;

@@ -10,6 +10,15 @@ public class ChatMessage
 }
 
 [Serializable]
+public class ChatSession
+{
+    public string contactID;
+    public string contactDisplayName;
+    public List<ChatMessage> messages = new List<ChatMessage>();
+    public long lastUpdateTick;
+}
+
+[Serializable]
 public class PreloadedMessageData
 {
     [Tooltip("Это сообщение отправлено ИГРОКОМ? (Будет справа)")]
