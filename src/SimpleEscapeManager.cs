@@ -143,6 +143,8 @@ public class SimpleEscapeManager : MonoBehaviour
                 maniacAgent.isStopped = true;
             }
 
+            if (doorAnimator != null) doorAnimator.SetTrigger(doorOpenTrigger);
+
             LoadWinScene();
         }
     }

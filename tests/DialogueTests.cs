@@ -108,4 +108,44 @@ public class DialogueTests
         Engine.Run(0.5f);
         Assert.Equal("Part_3 1", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void NpcTalksWhenClickedAndOnceWhenThePlayerComesClose()
+    {
+        Make.Scene();
+        HorrorPlayerController player = Make.Player(Vector3.zero);
+        DialogueManager dialogues = Make.Dialogues();
+        Make.Obj<NPCDialogueTrigger>(n =>
+        {
+            n.transform.position = new Vector3(0f, 1.6f, 2f);
+            n.startingNode = Make.Node("Олег", "Чего тебе?");
+        });
+        Make.Obj<NPCDialogueTrigger>(n =>
+        {
+            n.GetComponent<BoxCollider>().isTrigger = true;
+            n.transform.position = new Vector3(10f, 0f, 0f);
+            n.triggerOnClick = false;
+            n.triggerOnProximity = true;
+            n.startingNode = Make.Node("Сосед", "Стой!");
+        });
+        Engine.Frame();
+
+        Make.Click();
+        Engine.Run(0.5f);
+        Assert.Equal("Олег", dialogues.nameText.text);
+        Make.Choice(dialogues, 0).onClick.Invoke();
+        Engine.Run(1.5f);
+        Assert.True(player.canControl);
+
+        player.transform.position = new Vector3(10f, 0f, 0f);
+        Engine.Run(0.5f);
+        Assert.True(dialogues.dialoguePanel.activeSelf);
+        Assert.Equal("Сосед", dialogues.nameText.text);
+        Make.Choice(dialogues, 0).onClick.Invoke();
+        player.transform.position = Vector3.zero;
+        Engine.Run(1.5f);
+        player.transform.position = new Vector3(10f, 0f, 0f);
+        Engine.Run(0.5f);
+        Assert.False(dialogues.dialoguePanel.activeSelf);
+    }
 }

@@ -40,6 +40,16 @@ static class Make
         return component;
     }
 
+    // A trigger zone: T with a trigger BoxCollider of that size at center.
+    public static T Zone<T>(Vector3 center, float size, Action<T> setup = null) where T : Component => Obj<T>(z =>
+    {
+        BoxCollider box = z.GetComponent<BoxCollider>() ?? z.gameObject.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = Vector3.one * size;
+        z.transform.position = center;
+        setup?.Invoke(z);
+    });
+
     public static TextMeshProUGUI Text(string name = "Text") => new GameObject(name).AddComponent<TextMeshProUGUI>();
 
     public static Transform Point(float x, float z)
@@ -74,7 +84,7 @@ static class Make
         f.fadeDuration = duration;
     });
 
-    // The player tagged Player, with its camera (MainCamera) as a child.
+    // The player tagged Player, with its camera (MainCamera) as a child and PlayerInteraction.
     public static HorrorPlayerController Player(Vector3 position) => Obj<HorrorPlayerController>(p =>
     {
         p.tag = "Player";
@@ -82,6 +92,7 @@ static class Make
         p.playerCamera = Under<Camera>(p, "Camera");
         p.playerCamera.tag = "MainCamera";
         p.playerCamera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+        p.gameObject.AddComponent<PlayerInteraction>().playerCamera = p.playerCamera;
     }, "Player");
 
     // The dialogue window, with its choice button prefab (a Button with a label).

@@ -88,4 +88,55 @@ public class PhoneTests
         Make.Press(KeyCode.Tab);
         Assert.True(player.canControl);
     }
+
+    [Fact]
+    public void MessageZoneSendsItsMessagesInOrderThenThoughtTasksAndEventAndIsGone()
+    {
+        Make.Scene();
+        HorrorPlayerController player = Make.Player(Vector3.zero);
+        PhoneDataManager chats = Chats();
+        PlayerThoughtsSystem thoughts = Make.Thoughts();
+        TaskManager tasks = Make.Obj<TaskManager>(t => t.tasks = new System.Collections.Generic.List<GameTask>
+        {
+            new GameTask { taskID = "read", isActive = true, taskDescription = Make.Message("Прочитать") },
+            new GameTask { taskID = "go", taskDescription = Make.Message("Идти домой") }
+        });
+        int finished = 0;
+        MessageTrigger zone = Make.Zone<MessageTrigger>(new Vector3(0f, 0f, 5f), 2f, m =>
+        {
+            m.messageSequence = new[]
+            {
+                new MessageSequenceItem { messageText = Make.Message("Ты где?"), delayBeforeSend = 0.5f },
+                new MessageSequenceItem { isSentByPlayer = true, messageText = Make.Message("Иду"), delayBeforeSend = 0.5f },
+                new MessageSequenceItem { fromAnotherContact = true, specificContactID = "unknown", specificContactName = "Неизвестный", messageText = Make.Message("Я тебя вижу"), delayBeforeSend = 0.5f }
+            };
+            m.triggerThoughtAfter = true;
+            m.delayBeforeThought = 0.5f;
+            m.thoughtToPlay = Make.Thought("Кто это?");
+            m.taskToActivate = "go";
+            m.taskToComplete = "read";
+            m.onSequenceFinished.AddListener(() => finished++);
+        });
+        Engine.Frame();
+
+        player.transform.position = new Vector3(0f, 0f, 5f);
+        Engine.Run(0.4f);
+        Assert.Empty(chats.allChats);
+        Engine.Run(0.2f);
+        Assert.Equal("Мама", chats.allChats["mom"].contactDisplayName);
+        Assert.Single(chats.allChats["mom"].messages);
+        Engine.Run(0.5f);
+        Assert.True(chats.allChats["mom"].messages[1].isMine);
+        Assert.False(chats.allChats.ContainsKey("unknown"));
+        Engine.Run(0.5f);
+        Assert.Equal("Я тебя вижу", chats.allChats["unknown"].messages[0].messageText.GetText(SupportedLanguage.RU));
+        Assert.Equal(0, finished);
+
+        Engine.Run(0.5f);
+        Assert.Equal("Кто это?", thoughts.thoughtText.text);
+        Assert.True(tasks.IsTaskActive("go"));
+        Assert.True(tasks.IsTaskCompleted("read"));
+        Assert.Equal(1, finished);
+        Assert.True(zone == null);
+    }
 }
