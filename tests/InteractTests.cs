@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -14,14 +13,6 @@ public class InteractTests
         t.transform.position = InReach;
         setup?.Invoke(t);
     });
-
-    static TaskManager Tasks(params GameTask[] tasks) => Make.Obj<TaskManager>(t =>
-    {
-        t.taskListText = Make.Text("Tasks");
-        t.tasks = new List<GameTask>(tasks);
-    });
-
-    static GameTask Task(string id, string text, bool active = false) => new GameTask { taskID = id, isActive = active, taskDescription = Make.Message(text) };
 
     [Fact]
     public void ClickOrEUsesEveryEnabledInteractableInReachButNotWithoutControl()
@@ -58,7 +49,7 @@ public class InteractTests
         Make.Scene();
         Make.Player(Vector3.zero);
         PlayerThoughtsSystem thoughts = Make.Thoughts();
-        TaskManager tasks = Tasks(Task("find_backpack", "Найти рюкзак", true), Task("escape_door", "Выбраться"));
+        TaskManager tasks = Make.Tasks(Make.Task("find_backpack", true, "Найти рюкзак"), Make.Task("escape_door", false, "Выбраться"));
         InteractableBackpack backpack = Thing<InteractableBackpack>(b => b.thoughtWhenPicked = Make.Thought("Вот он."));
         Engine.Frame();
         Assert.Equal("Найти рюкзак", tasks.taskListText.text);
@@ -76,7 +67,7 @@ public class InteractTests
         Make.Scene("Level_01");
         Make.Player(Vector3.zero);
         PlayerThoughtsSystem thoughts = Make.Thoughts();
-        TaskManager tasks = Tasks(Task("find_backpack", "Найти рюкзак", true));
+        TaskManager tasks = Make.Tasks(Make.Task("find_backpack", true, "Найти рюкзак"));
         Thing<InteractableDoor>(d => d.lockedThought = Make.Thought("Без рюкзака не пойду."));
         Engine.Frame();
 
@@ -145,7 +136,7 @@ public class InteractTests
         Make.Player(Vector3.zero);
         PlayerThoughtsSystem thoughts = Make.Thoughts();
         ScreenFader fader = Make.Fader(0.3f);
-        TaskManager tasks = Tasks(Task("talk", "Поговорить"), Task("key", "Найти ключ", true));
+        TaskManager tasks = Make.Tasks(Make.Task("talk", false, "Поговорить"), Make.Task("key", true, "Найти ключ"));
         int used = 0;
         Thing<InteractableObject>(i =>
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -73,6 +74,15 @@ static class Make
     {
         translations = new[] { new ThoughtTranslation { language = SupportedLanguage.RU, text = ru } }
     };
+
+    // The task list on screen, with these tasks.
+    public static TaskManager Tasks(params GameTask[] tasks) => Obj<TaskManager>(t =>
+    {
+        t.taskListText = Text("Tasks");
+        t.tasks = new List<GameTask>(tasks);
+    });
+
+    public static GameTask Task(string id, bool active, params string[] texts) => new GameTask { taskID = id, isActive = active, taskDescription = Message(texts) };
 
     public static LocalizationSystem Language(SupportedLanguage language) => Obj<LocalizationSystem>(l => l.currentLanguage = language);
 

@@ -96,11 +96,7 @@ public class PhoneTests
         HorrorPlayerController player = Make.Player(Vector3.zero);
         PhoneDataManager chats = Chats();
         PlayerThoughtsSystem thoughts = Make.Thoughts();
-        TaskManager tasks = Make.Obj<TaskManager>(t => t.tasks = new System.Collections.Generic.List<GameTask>
-        {
-            new GameTask { taskID = "read", isActive = true, taskDescription = Make.Message("Прочитать") },
-            new GameTask { taskID = "go", taskDescription = Make.Message("Идти домой") }
-        });
+        TaskManager tasks = Make.Tasks(Make.Task("read", true, "Прочитать"), Make.Task("go", false, "Идти домой"));
         int finished = 0;
         MessageTrigger zone = Make.Zone<MessageTrigger>(new Vector3(0f, 0f, 5f), 2f, m =>
         {

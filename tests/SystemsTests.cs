@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -49,11 +48,7 @@ public class SystemsTests
     public void ACountedTaskShowsItsProgressAndIsStruckThroughWhenDone()
     {
         Make.Scene();
-        TaskManager tasks = Make.Obj<TaskManager>(t =>
-        {
-            t.taskListText = Make.Text("Tasks");
-            t.tasks = new List<GameTask> { new GameTask { taskID = "trash", isActive = true, taskDescription = Make.Message("Убрать мусор") } };
-        });
+        TaskManager tasks = Make.Tasks(Make.Task("trash", true, "Убрать мусор"));
         int collected = 0;
         TaskCounter counter = Make.Obj<TaskCounter>(c =>
         {
@@ -80,15 +75,7 @@ public class SystemsTests
     {
         Make.Scene();
         Make.Language(SupportedLanguage.EN);
-        TaskManager tasks = Make.Obj<TaskManager>(t =>
-        {
-            t.taskListText = Make.Text("Tasks");
-            t.tasks = new List<GameTask>
-            {
-                new GameTask { taskID = "bag", isActive = true, taskDescription = Make.Message("Найти рюкзак", "Find the backpack") },
-                new GameTask { taskID = "door", taskDescription = Make.Message("Выйти", "Leave") }
-            };
-        });
+        TaskManager tasks = Make.Tasks(Make.Task("bag", true, "Найти рюкзак", "Find the backpack"), Make.Task("door", false, "Выйти", "Leave"));
         Engine.Frame();
         Assert.Equal("Find the backpack", tasks.taskListText.text);
         Assert.False(tasks.IsTaskActive("door"));

@@ -307,13 +307,6 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool placeInWorld, Vector3 position, Quaternion rotation)
         {
-            if (!(original is GameObject) && !(original is Component))
-            {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, new Dictionary<Object, Object>());
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CopyStructure(source, map);
@@ -456,7 +449,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Tab, Escape, Space, LeftShift, LeftControl,
+        Tab, Escape, Space, LeftShift, LeftControl,
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
     }
 

@@ -130,7 +130,7 @@ namespace UnityEngine
             old.destroyed = true;
         }
 
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+        internal Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 
         public T GetComponent<T>()
         {
@@ -171,7 +171,6 @@ namespace UnityEngine
 
         public bool CompareTag(string t) => go.CompareTag(t);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
     }
@@ -192,8 +191,6 @@ namespace UnityEngine
                 if (awoken && !go.isAsset && go.activeInHierarchy) Engine.Send(this, value ? "OnEnable" : "OnDisable");
             }
         }
-
-        public bool isActiveAndEnabled => enabledFlag && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -45,7 +45,7 @@ namespace UnityEngine
             {
                 Vector3 s = transform.lossyScale;
                 float scale = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-                return new Bounds(Box(center, Vector3.zero).center, Vector3.one * (2f * radius * scale));
+                return new Bounds(transform.position + Vector3.Scale(s, center), Vector3.one * (2f * radius * scale));
             }
         }
     }
