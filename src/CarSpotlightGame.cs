@@ -297,7 +297,9 @@ public class CarSpotlightGame : MonoBehaviour
         // Рывок на игрока
         while (GetDistance2D(transform.position, player.position) > catchDistance)
         {
-            // Машина разгоняется и летит на игрока
+            // Машина разгоняется и летит на игрока; рывок идет по прямой, иначе с ограниченным
+            // поворотом машина кружила бы вокруг игрока, стоящего рядом
+            transform.LookAt(new Vector3(player.position.x, transform.position.y, player.position.z));
             DriveLikeACar(player.position, dashSpeed);
             yield return null;
         }

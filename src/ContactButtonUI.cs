@@ -24,7 +24,8 @@ public class ContactButtonUI : MonoBehaviour
 
         contactNameText.text = session.contactDisplayName;
         
-        // An empty chat leaves the preview text untouched, so whatever text it held before stays.
+        // An empty chat gets an empty preview.
+        lastMessagePreviewText.text = "";
         if (session.messages.Count > 0)
         {
             // Получаем полный текст сообщения на текущем языке

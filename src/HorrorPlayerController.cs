@@ -320,6 +320,8 @@ public class HorrorPlayerController : MonoBehaviour
             {
                 phoneInHandObject.SetActive(false);
             }
+            // Телефон убран: следующий проход анимаций снова выберет анимацию движения
+            if (currentPlayerState == PlayerState.PhoneIdle) currentPlayerState = PlayerState.None;
             
             if (lookCoroutine != null) StopCoroutine(lookCoroutine);
         }
@@ -444,10 +446,13 @@ public class HorrorPlayerController : MonoBehaviour
     public void StartDialogueLookAt(Transform target, float duration = 1.0f)
     {
         // Snapshot is taken before SetControlState(false), which resets the look state and would
-        // lose it.
-        wasControlEnabledBeforeDialogue = canControl;
-        preDialogueBodyRotation = transform.rotation;
-        preDialogueRotationX = rotationX;
+        // lose it; a second look-at in the same dialogue keeps the first snapshot.
+        if (!isInDialogue)
+        {
+            wasControlEnabledBeforeDialogue = canControl;
+            preDialogueBodyRotation = transform.rotation;
+            preDialogueRotationX = rotationX;
+        }
 
         isInDialogue = true;
         SetControlState(false);
@@ -769,6 +774,8 @@ public class HorrorPlayerController : MonoBehaviour
         }
 
         float currentSpeed = new Vector3(characterController.velocity.x, 0f, characterController.velocity.z).magnitude;
+        // Телефон в руке держится, пока игрок стоит; анимация сменится, когда он пойдёт
+        if (currentPlayerState == PlayerState.PhoneIdle && currentSpeed <= 0.1f) return;
         // Comparing with the last state makes the crossfade fire only on a change, not every
         // frame.
         PlayerState targetState = currentPlayerState;

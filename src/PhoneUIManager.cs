@@ -63,8 +63,21 @@ public class PhoneUIManager : MonoBehaviour
         Invoke(nameof(ShowContactListScreen), 0.1f);
     }
 
-    void OnEnable() { PhoneDataManager.OnMessageReceived += HandleNewMessage; }
-    void OnDisable() { PhoneDataManager.OnMessageReceived -= HandleNewMessage; }
+    void OnEnable()
+    {
+        PhoneDataManager.OnMessageReceived += HandleNewMessage;
+        // Очередь, прерванная выключением, показывается дальше
+        if (popupQueue.Count > 0) StartCoroutine(ProcessPopups());
+    }
+
+    void OnDisable()
+    {
+        PhoneDataManager.OnMessageReceived -= HandleNewMessage;
+        // Выключение останавливает показ уведомлений: снимаем флаг и прячем попап
+        StopAllCoroutines();
+        isShowingPopup = false;
+        if (popupGroup != null) popupGroup.alpha = 0;
+    }
 
     void Update()
     {

@@ -10,6 +10,8 @@ public class SafeZone : MonoBehaviour
     public static bool IsPlayerSafe = false;
 
     private static int zonesEntered = 0;
+    // Сколько из этих входов пришлось на эту зону
+    private int enteredHere = 0;
 
     /// <summary>
     /// Every zone resets the shared state when it wakes, so a new scene never keeps a stale flag
@@ -28,6 +30,7 @@ public class SafeZone : MonoBehaviour
         if (other.CompareTag("Player") || other.GetComponent<CharacterController>() != null)
         {
             zonesEntered++;
+            enteredHere++;
             IsPlayerSafe = true;
         }
     }
@@ -38,6 +41,7 @@ public class SafeZone : MonoBehaviour
         if (other.CompareTag("Player") || other.GetComponent<CharacterController>() != null)
         {
             zonesEntered--;
+            enteredHere--;
             // Clamped at zero so extra exits cannot push the count negative.
             if (zonesEntered <= 0)
             {
@@ -49,8 +53,13 @@ public class SafeZone : MonoBehaviour
 
     private void OnDisable()
     {
-        // Сбрасываем статическое поле при отключении зоны
-        IsPlayerSafe = false;
-        zonesEntered = 0;
+        // При отключении зоны снимаем только её входы; игрок в другой зоне остаётся в безопасности
+        zonesEntered -= enteredHere;
+        enteredHere = 0;
+        if (zonesEntered <= 0)
+        {
+            zonesEntered = 0;
+            IsPlayerSafe = false;
+        }
     }
 }

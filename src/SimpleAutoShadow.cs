@@ -66,6 +66,7 @@ public class SimpleAutoShadow : MonoBehaviour
         // around the centered pivot.
         shadowRect.anchorMax = new Vector2(1, 1);
         shadowRect.pivot = new Vector2(0.5f, 0.5f);
+        shadowRect.sizeDelta = Vector2.zero;
         
         // With stretch anchors and zero sizeDelta, this offset shifts the shadow, default 4 units
         // down.

@@ -51,6 +51,24 @@ public class CarTests
     }
 
     [Fact]
+    public void CarDashesStraightAtAPlayerStandingBesideIt()
+    {
+        Make.Scene("Street");
+        Make.Player(new Vector3(4f, 0f, 14f));
+        Make.Zone<SafeZone>(new Vector3(0f, 1f, 60f), 2f);
+        Make.Obj<CarSpotlightGame>(c =>
+        {
+            c.cornerPoint = Make.Point(0f, 8f);
+            c.startPoint = Make.Point(0f, 16f);
+            c.endPoint = Make.Point(0f, 80f);
+            c.warningDuration = 0.5f;
+        });
+
+        Engine.Run(6f);
+        Assert.Equal("GameOverScene", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void TrafficCarsSpreadOnTheLoopDriveItStopBehindACarAndHonkAtThePlayer()
     {
         Make.Scene();

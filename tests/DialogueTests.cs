@@ -61,6 +61,33 @@ public class DialogueTests
     }
 
     [Fact]
+    public void TurningToASecondSpeakerStillHandsBackControlAndTheFirstView()
+    {
+        Make.Scene();
+        HorrorPlayerController player = Make.Player(Vector3.zero);
+        DialogueManager dialogues = Make.Dialogues();
+        NPCDialogueTrigger Speaker(float x) => Make.Obj<NPCDialogueTrigger>(n =>
+        {
+            n.transform.position = new Vector3(x, 0f, 3f);
+            n.headTransform = n.transform;
+            n.startingNode = Make.Node("Олег", "Привет");
+        });
+        NPCDialogueTrigger oleg = Speaker(3f), vera = Speaker(-3f);
+        Engine.Frame();
+
+        oleg.TryStartDialogue();
+        Engine.Run(1.2f);
+        vera.TryStartDialogue();
+        Engine.Run(1.2f);
+        Assert.InRange(Make.Yaw(player.transform), -46f, -44f);
+
+        dialogues.EndDialogue();
+        Engine.Run(1.2f);
+        Assert.True(player.canControl);
+        Assert.InRange(Make.Yaw(player.transform), -1f, 1f);
+    }
+
+    [Fact]
     public void ConductorChecksBothPassengersFacesThePlayerTalksThenLeavesAndTheSceneFades()
     {
         Make.Scene("Part_3");

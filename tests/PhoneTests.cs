@@ -87,6 +87,12 @@ public class PhoneTests
 
         Make.Press(KeyCode.Tab);
         Assert.True(player.canControl);
+
+        phone.gameObject.SetActive(false);
+        phone.gameObject.SetActive(true);
+        PhoneDataManager.Instance.ReceiveMessage("boss", "Начальник", Make.Message("Ау"));
+        Engine.Run(0.5f);
+        Assert.Equal("Ау", phone.popupMessageText.text);
     }
 
     [Fact]

@@ -55,11 +55,19 @@ public class PlayerTests
         Assert.Equal(80f, camera.transform.localEulerAngles.x, 1);
         Assert.True(Make.Yaw(player.transform) > 30f);
         Assert.True(body.GetCurrentAnimatorStateInfo(0).IsName("CrouchIdle"));
+        player.ShowPhone(true);
+        Engine.Run(0.5f);
+        Assert.True(body.GetCurrentAnimatorStateInfo(0).IsName("phone_idle"));
 
         Input.SetAxis("Mouse Y", 0f);
         Input.SetAxis("Mouse X", 0f);
         Input.SetAxis("Vertical", 1f);
         player.SetControlState(false);
         Assert.Equal(0f, Speed(player, 1f));
+
+        Input.SetAxis("Vertical", 0f);
+        player.SetControlState(true);
+        Engine.Run(0.5f);
+        Assert.True(body.GetCurrentAnimatorStateInfo(0).IsName("CrouchIdle"));
     }
 }

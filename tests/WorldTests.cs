@@ -115,6 +115,7 @@ public class WorldTests
         Image image = child.GetComponent<Image>();
         Assert.Equal("AutoShadow_Object", child.name);
         Assert.Equal(new Vector2(0f, -4f), child.GetComponent<RectTransform>().anchoredPosition);
+        Assert.Equal(Vector2.zero, child.GetComponent<RectTransform>().sizeDelta);
         Assert.Equal(new Vector3(1.05f, 1.05f, 1f), child.localScale);
         Assert.Same(sprite, image.sprite);
         Assert.Equal(0.3f, image.color.a);

@@ -128,7 +128,8 @@ namespace UnityEngine
             return (closest - position).sqrMagnitude <= radius * radius;
         }).ToArray();
 
-        // OnTriggerEnter on the first frame two colliders (one a trigger) overlap, OnTriggerExit on the first they don't.
+        // OnTriggerEnter on the first frame two colliders (one a trigger) overlap, OnTriggerExit on the first they don't;
+        // as in Unity, a collider switched off or destroyed sends no exit.
         internal static void Step()
         {
             List<Collider> live = Live();
@@ -150,7 +151,7 @@ namespace UnityEngine
             }
             foreach (KeyValuePair<(int, int), (Collider a, Collider b)> pair in before)
             {
-                if (!now.ContainsKey(pair.Key)) Notify("OnTriggerExit", pair.Value.a, pair.Value.b);
+                if (!now.ContainsKey(pair.Key) && live.Contains(pair.Value.a) && live.Contains(pair.Value.b)) Notify("OnTriggerExit", pair.Value.a, pair.Value.b);
             }
         }
 

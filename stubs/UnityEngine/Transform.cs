@@ -72,9 +72,11 @@ namespace UnityEngine
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => localRotationV = localRotationV * Quaternion.Euler(xAngle, yAngle, zAngle);
 
-        public void LookAt(Transform target)
+        public void LookAt(Transform target) => LookAt(target.position);
+
+        public void LookAt(Vector3 worldPosition)
         {
-            Vector3 direction = target.position - position;
+            Vector3 direction = worldPosition - position;
             if (direction != Vector3.zero) rotation = Quaternion.LookRotation(direction);
         }
 
