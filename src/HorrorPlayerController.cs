@@ -260,7 +260,7 @@ public class HorrorPlayerController : MonoBehaviour
         // isInteracting is not cleared early.
         if (!isInteracting)
         {
-            UnityEngine.Debug.Log("<color=green>Запущена анимация подбора!</color>");
+            Debug.Log("<color=green>Запущена анимация подбора!</color>");
             // Используем стандартную длительность без передачи параметра
             StartCoroutine(InteractRoutine(defaultInteractDuration));
         }

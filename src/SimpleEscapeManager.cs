@@ -41,7 +41,7 @@ public class SimpleEscapeManager : MonoBehaviour
     void Start()
     {
         // When no player controller is found, the chase and catch checks do nothing.
-        player = Object.FindObjectOfType<HorrorPlayerController>();
+        player = FindObjectOfType<HorrorPlayerController>();
         if (maniacObject != null)
         {
             maniacObject.SetActive(false);
@@ -153,7 +153,7 @@ public class SimpleEscapeManager : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(winSceneName))
         {
-            UnityEngine.SceneManagement.SceneManager.LoadScene(winSceneName);
+            SceneManager.LoadScene(winSceneName);
         }
         else
         {
@@ -171,8 +171,8 @@ public class SimpleEscapeManager : MonoBehaviour
         }
 
         // Reloading the active scene resets the whole escape room.
-        UnityEngine.SceneManagement.SceneManager.LoadScene(
-            UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex
+        SceneManager.LoadScene(
+            SceneManager.GetActiveScene().buildIndex
         );
     }
 }
